@@ -178,6 +178,7 @@ namespace TiltShift
                             image.CopyTo(ms);
                             BitmapImage mybitmap = new BitmapImage();
                             mybitmap.BeginInit();
+                            ms.Position = 0;
                             mybitmap.StreamSource = ms;
                             mybitmap.CacheOption = BitmapCacheOption.OnLoad;
                             mybitmap.EndInit();

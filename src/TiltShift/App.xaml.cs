@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace TiltShift
+{
+    public partial class App : Application
+    {
+    }
+}

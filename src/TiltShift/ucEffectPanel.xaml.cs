@@ -104,6 +104,9 @@ namespace TiltShift
             sInputImage = null;
             inputImage = null;
 
+            // Drop the result of a raw load still running for an earlier file
+            bCancelRaw = rawLoader.IsBusy;
+
             // Hide effect preview image
             previewControl.Visibility = Visibility.Hidden;
 
@@ -183,7 +186,7 @@ namespace TiltShift
                             mybitmap.CacheOption = BitmapCacheOption.OnLoad;
                             mybitmap.EndInit();
                             mybitmap.Freeze();
-                            inputImage = mybitmap;
+                            e.Result = mybitmap;
                         }
                     }
                 }
@@ -216,8 +219,16 @@ namespace TiltShift
             if (bCancelRaw)
             {
                 bCancelRaw = false;
+
+                // Load the raw file that was opened while the earlier one was decoding
+                if (inputImage == null)
+                {
+                    AddFile(sInputImage);
+                }
                 return;
             }
+
+            inputImage = (BitmapImage)e.Result;
 
             if (inputImage == null)
             {

@@ -558,9 +558,9 @@ namespace TiltShift
             GradientStop greyLast = new GradientStop();
 
             // Set the colors
-            greyFirst.Color = Color.FromArgb((byte)0, (byte)255, (byte)255, (byte)255);
-            greyMiddle.Color = Color.FromArgb((byte)255, (byte)255, (byte)255, (byte)255);
-            greyLast.Color = Color.FromArgb((byte)0, (byte)255, (byte)255, (byte)255);
+            greyFirst.Color = Color.FromArgb(0, 255, 255, 255);
+            greyMiddle.Color = Color.FromArgb(255, 255, 255, 255);
+            greyLast.Color = Color.FromArgb(0, 255, 255, 255);
 
             // Set the offsets
             greyFirst.Offset = sliderHorizontalCenter.Value + sliderHorizontalRange.Value;
@@ -715,9 +715,9 @@ namespace TiltShift
             GradientStop greyLast = new GradientStop();
 
             // Set the colors
-            greyFirst.Color = Color.FromArgb((byte)0, (byte)255, (byte)255, (byte)255);
-            greyMiddle.Color = Color.FromArgb((byte)255, (byte)255, (byte)255, (byte)255);
-            greyLast.Color = Color.FromArgb((byte)0, (byte)255, (byte)255, (byte)255);
+            greyFirst.Color = Color.FromArgb(0, 255, 255, 255);
+            greyMiddle.Color = Color.FromArgb(255, 255, 255, 255);
+            greyLast.Color = Color.FromArgb(0, 255, 255, 255);
 
             // Set the offsets
             greyFirst.Offset = sliderVerticalCenter.Value + sliderVerticalRange.Value;
@@ -874,11 +874,11 @@ namespace TiltShift
 
             //Add transparent color
             GradientStop greyFirst = new GradientStop();
-            greyFirst.Color = Color.FromArgb((byte)0, (byte)255, (byte)255, (byte)255);
+            greyFirst.Color = Color.FromArgb(0, 255, 255, 255);
 
             //Add opaque color
             GradientStop greyLast = new GradientStop();
-            greyLast.Color = Color.FromArgb((byte)255, (byte)255, (byte)255, (byte)255);
+            greyLast.Color = Color.FromArgb(255, 255, 255, 255);
 
             // Set the outer transparent offset
             greyFirst.Offset = (sliderRadialRange.Value * 2 + 0.01);
@@ -901,7 +901,7 @@ namespace TiltShift
             // Calculate the markers based on the size of the preview because the markers are in two coordinate spaces, circle is seen as ellipse in window space
             double ratio = previewControl.ActualWidth / previewControl.ActualHeight;
 
-            if (previewControl.ActualWidth > (double)previewControl.ActualHeight)
+            if (previewControl.ActualWidth > previewControl.ActualHeight)
             {
 
                 try
@@ -1010,15 +1010,15 @@ namespace TiltShift
             if (!IsInitialized) return;
             if (inputImage == null) return;
 
-            if (((double)gridPreview.ActualWidth / (double)gridPreview.ActualHeight) >= ((double)inputImage.PixelWidth / inputImage.PixelHeight))
+            if ((gridPreview.ActualWidth / gridPreview.ActualHeight) >= ((double)inputImage.PixelWidth / inputImage.PixelHeight))
             {
                 previewControl.Height = gridPreview.ActualHeight;
-                previewControl.Width = (double)gridPreview.ActualHeight * ((double)inputImage.PixelWidth / (double)inputImage.PixelHeight);
+                previewControl.Width = gridPreview.ActualHeight * ((double)inputImage.PixelWidth / inputImage.PixelHeight);
             }
             else
             {
                 previewControl.Width = gridPreview.ActualWidth;
-                previewControl.Height = (double)gridPreview.ActualWidth * ((double)inputImage.PixelHeight / (double)inputImage.PixelWidth);
+                previewControl.Height = gridPreview.ActualWidth * ((double)inputImage.PixelHeight / inputImage.PixelWidth);
             }
         }
 

@@ -169,7 +169,6 @@ namespace TiltShift
             try
             {
                 String filename = sInputImage;
-                String sImgName = System.IO.Path.GetFileNameWithoutExtension(filename);
 
                 using (RawImage raw = RawImage.FromFile(filename))
                 {
@@ -210,10 +209,6 @@ namespace TiltShift
             {
                 MessageBox.Show(e.Error.Message);
                 return;
-            }
-            else
-            {
-                Object result = e.Result;
             }
 
             if (bCancelRaw)
